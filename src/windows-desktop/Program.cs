@@ -42,9 +42,9 @@ sealed class QuantWindow : Form {
                     Uri u; if (Uri.TryCreate(p.Uri, UriKind.Absolute, out u) && u.Scheme == "https" && u.Host == "research-host.example") return;
                     p.Cancel = true; OpenExternal(p.Uri);
                 };
-                view.CoreWebView2.NavigationCompleted += new EventHandler<CoreWebView2NavigationCompletedEventArgs>((s, p) => {
+                view.CoreWebView2.NavigationCompleted += (s, p) => {
                     if (selfTest) { File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "self-test.txt"), p.IsSuccess ? "PASS: WebView2 initialized and HTTPS navigation completed" : "FAIL: " + p.WebErrorStatus); Close(); }
-                });
+                };
                 view.Source = new Uri(Home);
             } catch (Exception error) {
                 if (selfTest) { File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "self-test.txt"), "FAIL: " + error.Message); Close(); return; }
